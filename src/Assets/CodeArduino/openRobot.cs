@@ -560,7 +560,7 @@ public class openRobot : MonoBehaviour
                     timerText.text = "00:00";
                     damaged = false;
                     this.transform.position = startPos.transform.position;
-                    this.transform.rotation = Quaternion.Euler(0, 0, 0);
+                    this.transform.rotation = Quaternion.Euler(0, otherSide ? 180 : 0, 0);
                 }
 
             }

@@ -27,7 +27,7 @@ public class openController : MonoBehaviour
     int v = 200;
 
     // read the four motor values of a motor command
-    private static bool TryParseMotor(string data, out int a, out int b, out int c, out int d)
+    public static bool TryParseMotor(string data, out int a, out int b, out int c, out int d)
     {
         a = b = c = d = 0;
         return data.Length >= 19
