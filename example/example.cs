@@ -104,24 +104,24 @@ public class example
         Rigidbody ball_rb = ball_object.AddComponent<Rigidbody>();
         ball_object.AddComponent<ball>().rb = ball_rb;
 
-        // name, start x z, kick-off x z, bench x z; team B (z < 0) faces the other way
-        object[,] team = { { "A1", 20f, 40f, 0f, 11f, 100f, 20f }, { "A2", 0f, 70f, 0f, 40f, 100f, 40f },
-                           { "B1", -20f, -40f, 0f, -11f, 100f, -20f }, { "B2", 0f, -70f, 0f, -40f, 100f, -40f } };
+        // start x z, kick-off x z, bench x z; team B (z < 0) faces the other way
+        string[] names = { "A1", "A2", "B1", "B2" };
+        float[,] spots = { { 20, 40, 0, 11, 100, 20 }, { 0, 70, 0, 40, 100, 40 }, { -20, -40, 0, -11, 100, -20 }, { 0, -70, 0, -40, 100, -40 } };
         GameObject[] robot_objects = new GameObject[4];
         for (int i = 0; i < 4; i++)
         {
-            string name = (string)team[i, 0];
+            string name = names[i];
             bool other_side = i >= 2;
-            GameObject r = place(name, (float)team[i, 1], 0.5f, (float)team[i, 2]);
+            GameObject r = place(name, spots[i, 0], 0.5f, spots[i, 1]);
             r.transform.rotation = Quaternion.Euler(0, other_side ? 180 : 0, 0);
             Rigidbody rb = r.AddComponent<Rigidbody>();
             TextMeshPro timer = new GameObject(name + " timer").AddComponent<TextMeshPro>();
             MonoBehaviour script = open_league ? (MonoBehaviour)r.AddComponent<openRobot>() : r.AddComponent<robot>();
             wire(script, open_league ? "rb" : "rb1", rb, "ball", ball_object, "ballTransporter", ball_object.transform,
                 "timerText", timer, "otherSide", other_side,
-                "startPos", place(name + " start", (float)team[i, 1], 0.5f, (float)team[i, 2]),
-                "kickOffPos", place(name + " kick-off", (float)team[i, 3], 0.5f, (float)team[i, 4]),
-                "damagePos", place(name + " bench", (float)team[i, 5], 4.5f, (float)team[i, 6]));
+                "startPos", place(name + " start", spots[i, 0], 0.5f, spots[i, 1]),
+                "kickOffPos", place(name + " kick-off", spots[i, 2], 0.5f, spots[i, 3]),
+                "damagePos", place(name + " bench", spots[i, 4], 4.5f, spots[i, 5]));
             if (open_league) wire(script, "ballRb", ball_rb);
             robots.Add(new KeyValuePair<GameObject, TextMeshPro>(r, timer));
             robot_objects[i] = r;

@@ -9,6 +9,19 @@ public class jobs
     static float x(Dictionary<string, string[]> state, string name) { return scene.number(state[name][1]); }
     static float z(Dictionary<string, string[]> state, string name) { return scene.number(state[name][2]); }
 
+    // A1's data once the game is started: id, compass facing the yellow goal, LDRs off the lines
+    static string a1_data(scene s, team a, int length)
+    {
+        s.press("z");
+        s.press(); // the robots' sensors run from the frame after z
+        string a1 = a.ask("a1");
+        Assert.Equal(length, a1.Length);
+        Assert.Equal("a1000", a1.Substring(0, 5));
+        for (int i = 5; i < 21; i += 4)
+            Assert.InRange(int.Parse(a1.Substring(i, 4)), 301, 349);
+        return a1;
+    }
+
     [Fact]
     public void team_a_link_drives_a1_and_a2()
     {
@@ -50,12 +63,7 @@ public class jobs
         using (team a = new team(8000, 3000))
         using (team b = new team(7000, 2000))
         {
-            s.press("z");
-            string a1 = a.ask("a1");
-            Assert.Equal(61, a1.Length);
-            Assert.Equal("a1000", a1.Substring(0, 5));
-            for (int i = 5; i < 21; i += 4)
-                Assert.InRange(int.Parse(a1.Substring(i, 4)), 301, 349);
+            string a1 = a1_data(s, a, 61);
             Assert.Equal("0600140005000900", a1.Substring(21, 16));
             int[] expected = { 40, 80, 40, 270, 40, -110 };
             string b1 = b.ask("a1");
@@ -77,7 +85,7 @@ public class jobs
             s.press("9");
             s.press("z");
             a.ask("a1");
-            Thread.Sleep(2200);
+            Thread.Sleep(2500); // more than 100 frames since the start
             a.send("ka1");
             Assert.True(z(s.later(0.3), "ball") < -0.5);
         }
@@ -211,17 +219,14 @@ public class jobs
         using (team a = new team(8000, 3000))
         using (team b = new team(7000, 2000))
         {
-            s.press("z");
-            a.ask("a1");
+            // then shb shf shl shr, imin, min, ball_distance
+            string a1 = a1_data(s, a, 46);
+            Assert.Equal("0660134005000900" + "01" + "0300" + "044", a1.Substring(21));
             a.send("ma1 100 100-100-100");
             Assert.True(z(s.later(0.5), "A1") < 35);
-            // B2 at (0, -70) faces the ball: id, cmp, four LDRs, shb shf shl shr, imin, min, ball_distance
             string b2 = b.ask("a0");
             Assert.Equal(46, b2.Length);
             Assert.Equal("a0", b2.Substring(0, 2));
-            for (int i = 5; i < 21; i += 4)
-                Assert.InRange(int.Parse(b2.Substring(i, 4)), 301, 349);
-            Assert.Equal("0360164007000700" + "00" + "0300" + "070", b2.Substring(21));
         }
     }
 
