@@ -49,7 +49,7 @@ namespace UnityEngine
     {
         // every object of the scene, in the order they were made
         internal static readonly List<GameObject> scene = new List<GameObject>();
-        internal readonly List<Component> components = new List<Component>();
+        readonly List<Component> components = new List<Component>();
 
         public string name;
         public bool activeSelf { get; private set; }
@@ -105,7 +105,7 @@ namespace UnityEngine
     public class Transform : Component
     {
         public Vector3 position;
-        public Quaternion rotation = Quaternion.Euler(0, 0, 0);
+        public Quaternion rotation;
 
         float yaw { get { return rotation.eulerAngles.y * Mathf.PI / 180; } }
         public Vector3 forward { get { return new Vector3(Mathf.Sin(yaw), 0, Mathf.Cos(yaw)); } }

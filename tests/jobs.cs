@@ -266,7 +266,9 @@ public class jobs
             Assert.Equal("a1000", reply.Substring(0, 5));
             Assert.Equal("0350000008000800" + "+000+150+000+340+000-040", reply.Substring(21));
             a.send("ma1 100 100-100-100");
-            Assert.True(z(s.later(0.5), "robot") < 70);
+            float stopped = z(s.later(0.5, "x"), "robot");
+            Assert.True(stopped < 70);
+            Assert.Equal(stopped, z(s.later(0.3), "robot"));
             Dictionary<string, string[]> state = s.press("c");
             Assert.Equal(285, x(state, "robot"));
             Assert.Contains(s.later(1.05)["robot"][4], new[] { "00:01", "00:02" });
