@@ -1,5 +1,9 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -203,9 +207,11 @@ public class rules
     public void pause_toggles_act_on_the_league_of_the_scene()
     {
         pause p = new GameObject("pause").AddComponent<pause>();
+        p.pauseScreen = new GameObject("pause screen");
         p.rButton = new GameObject("resume").AddComponent<Button>();
         p.quitButton = new GameObject("quit").AddComponent<Button>();
         p.crowdSound = new GameObject("crowd").AddComponent<AudioSource>();
+        typeof(pause).GetMethod("Start", hidden).Invoke(p, null);
         MethodInfo update = typeof(pause).GetMethod("Update", hidden);
         openController.orobotA1 = robot_at<openRobot>(0, 0, 0);
         openController.orobotA2 = robot_at<openRobot>(0, 0, 0);
@@ -240,5 +246,60 @@ public class rules
                 Assert.True(light3DController.robotA1.gameObject.activeSelf);
             }
         }
+        // a click runs resume and quit once, however many frames went by
+        FieldInfo listeners = typeof(UnityEngine.Events.UnityEvent).GetField("listeners", hidden);
+        Assert.Single((IEnumerable)listeners.GetValue(p.rButton.onClick));
+        Assert.Single((IEnumerable)listeners.GetValue(p.quitButton.onClick));
+    }
+
+    // whether a socket holds the port: a bind that doesn't share it fails
+    static bool held(int port)
+    {
+        using (Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+        {
+            s.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+            try { s.Bind(new IPEndPoint(IPAddress.Any, port)); return false; }
+            catch (SocketException) { return true; }
+        }
+    }
+
+    // true once the server threads, aborted, have let go of both ports
+    static bool freed()
+    {
+        for (int i = 0; i < 50 && (held(8000) || held(7000)); i++) Thread.Sleep(20);
+        return !held(8000) && !held(7000);
+    }
+
+    [Fact]
+    public void controllers_free_their_ports_at_quit()
+    {
+        MonoBehaviour[] controllers = { new GameObject("open").AddComponent<openController>(), new GameObject("light").AddComponent<light3DController>() };
+        foreach (MonoBehaviour c in controllers)
+        {
+            foreach (string field in new[] { "robotA1_object", "robotA2_object", "robotB1_object", "robotB2_object" })
+                c.GetType().GetField(field).SetValue(c, c is openController ? robot_at<openRobot>(0, 0, 0).gameObject : robot_at<robot>(0, 0, 0).gameObject);
+            c.GetType().GetMethod("Start", hidden).Invoke(c, null);
+            Thread.Sleep(500);
+            Assert.True(held(8000) && held(7000));
+            c.GetType().GetMethod("OnApplicationQuit", hidden).Invoke(c, null);
+            Assert.True(freed());
+        }
+    }
+
+    [Fact]
+    public void single_robot_takes_sa1_for_spin_back_and_frees_its_port_once_aborted()
+    {
+        Thread server = new Thread(open.open_socket_thread);
+        server.Start();
+        using (team a = new team(8000, 3000))
+        {
+            a.ask("a1");
+            a.send("sa11");
+            a.ask("a1"); // datagrams are served in order
+            Assert.True(open.spin_back);
+            Assert.False(open.shoot);
+        }
+        server.Abort();
+        Assert.True(freed());
     }
 }

@@ -46,6 +46,8 @@ public class pause : MonoBehaviour
     {
         
         pauseScreen.SetActive(false);
+        rButton.onClick.AddListener(resumeGame);
+        quitButton.onClick.AddListener(quitGame);
     }
     
 
@@ -59,8 +61,6 @@ public class pause : MonoBehaviour
 
 
 
-        rButton.onClick.AddListener(resumeGame);
-        quitButton.onClick.AddListener(quitGame);
         if (isOpen)
         {
 

@@ -54,6 +54,9 @@ public class open : MonoBehaviour
 
         char[] message_to_send = new char[61];
 
+        // closed when the thread ends or is aborted, so the ports are free again
+        using (serverSocket)
+        using (clientSocket)
         while (braek_thread != true)
         {
             byte[] datagram = serverSocket.Receive(ref remoteEP);
@@ -83,7 +86,7 @@ public class open : MonoBehaviour
                 shoot = strModeK[3] == '1' ? true : false;
             }
 
-            else if (strModeK_back.Length >= 4 && strModeK_back[0] == 'k' && strModeK_back[1] == 'a' && strModeK_back[2] == '1')
+            else if (strModeK_back.Length >= 4 && strModeK_back[0] == 's' && strModeK_back[1] == 'a' && strModeK_back[2] == '1')
             {
                 spin_back = strModeK_back[3] == '1' ? true : false;
             }

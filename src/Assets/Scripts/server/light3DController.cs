@@ -27,6 +27,9 @@ public class light3DController : MonoBehaviour
         UdpClient sending_socket = new UdpClient("127.0.0.1", reply_port); // send to python
         IPEndPoint ep = new IPEndPoint(IPAddress.Any, reply_port);
 
+        // closed when the thread ends or is aborted, so the ports are free again
+        using (receiving_socket)
+        using (sending_socket)
         while (!braek_thread)
         {
             byte[] receive_byte_array_motor = receiving_socket.Receive(ref ep); //receive data from python

@@ -49,6 +49,9 @@ public class openController : MonoBehaviour
         string received_data, ai_data, rgb, touch;
         char[] bytedata = new char[61];
 
+        // closed when the thread ends or is aborted, so the ports are free again
+        using (receiving_socket)
+        using (sending_socket)
         while (!braek_thread)
         {
             byte[] receive_byte_array_motor = receiving_socket.Receive(ref ep); //receive data from python
@@ -268,6 +271,9 @@ public class openController : MonoBehaviour
         string received_data, ai_data, rgb, touch;
         char[] bytedata = new char[61];
 
+        // closed when the thread ends or is aborted, so the ports are free again
+        using (receiving_socket)
+        using (sending_socket)
         while (!braek_thread)
         {
             byte[] receive_byte_array_motor = receiving_socket.Receive(ref ep); //receive data from python
