@@ -50,7 +50,7 @@ public class open : MonoBehaviour
         UdpClient clientSocket = new UdpClient("127.0.0.1", 3000);
         IPEndPoint remoteEP = new IPEndPoint(IPAddress.Any, 3000);
 
-        String strModeM1, strModeM2, strModeK, strModeK_back;
+        String received_data;
 
         char[] message_to_send = new char[61];
 
@@ -61,18 +61,15 @@ public class open : MonoBehaviour
         {
             byte[] datagram = serverSocket.Receive(ref remoteEP);
 
-            strModeM1 = Encoding.ASCII.GetString(datagram);
-            strModeM2 = Encoding.ASCII.GetString(datagram);
-            strModeK = Encoding.ASCII.GetString(datagram);
-            strModeK_back = Encoding.ASCII.GetString(datagram);
+            received_data = Encoding.ASCII.GetString(datagram);
 
-            if (strModeM1.Length >= 19 && strModeM1[0] == 'm' && strModeM1[1] == 'a' && strModeM1[2] == '1')
+            if (received_data.Length >= 19 && received_data[0] == 'm' && received_data[1] == 'a' && received_data[2] == '1')
             {
                 int pml1, pml2, pmr2, pmr1;
-                if (int.TryParse(strModeM1.Substring(3, 4), out pml1) &&
-                    int.TryParse(strModeM1.Substring(7, 4), out pml2) &&
-                    int.TryParse(strModeM1.Substring(11, 4), out pmr2) &&
-                    int.TryParse(strModeM1.Substring(15, 4), out pmr1))
+                if (int.TryParse(received_data.Substring(3, 4), out pml1) &&
+                    int.TryParse(received_data.Substring(7, 4), out pml2) &&
+                    int.TryParse(received_data.Substring(11, 4), out pmr2) &&
+                    int.TryParse(received_data.Substring(15, 4), out pmr1))
                 {
                     ml1_a1 = pml1;
                     ml2_a1 = pml2;
@@ -81,17 +78,17 @@ public class open : MonoBehaviour
                 }
             }
 
-            else if (strModeK.Length >= 4 && strModeK[0] == 'k' && strModeK[1] == 'a' && strModeK[2] == '1')
+            else if (received_data.Length >= 4 && received_data[0] == 'k' && received_data[1] == 'a' && received_data[2] == '1')
             {
-                shoot = strModeK[3] == '1' ? true : false;
+                shoot = received_data[3] == '1' ? true : false;
             }
 
-            else if (strModeK_back.Length >= 4 && strModeK_back[0] == 's' && strModeK_back[1] == 'a' && strModeK_back[2] == '1')
+            else if (received_data.Length >= 4 && received_data[0] == 's' && received_data[1] == 'a' && received_data[2] == '1')
             {
-                spin_back = strModeK_back[3] == '1' ? true : false;
+                spin_back = received_data[3] == '1' ? true : false;
             }
 
-            else if (strModeM2.Length >= 2 && strModeM2[0] == 'a' && strModeM2[1] == '1')
+            else if (received_data.Length >= 2 && received_data[0] == 'a' && received_data[1] == '1')
             {
                 message_to_send[0] = 'a';
                 message_to_send[1] = '1';

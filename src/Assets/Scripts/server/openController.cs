@@ -46,7 +46,7 @@ public class openController : MonoBehaviour
         IPEndPoint ep = new IPEndPoint(IPAddress.Any, 3000);
 
 
-        string received_data, ai_data, rgb, touch;
+        string received_data;
         char[] bytedata = new char[61];
 
         // closed when the thread ends or is aborted, so the ports are free again
@@ -56,9 +56,6 @@ public class openController : MonoBehaviour
         {
             byte[] receive_byte_array_motor = receiving_socket.Receive(ref ep); //receive data from python
             received_data = Encoding.ASCII.GetString(receive_byte_array_motor);
-            ai_data = Encoding.ASCII.GetString(receive_byte_array_motor);
-            rgb = Encoding.ASCII.GetString(receive_byte_array_motor);
-            touch = Encoding.ASCII.GetString(receive_byte_array_motor);
             if (received_data.Length >= 3 && received_data[0] == 'm' && received_data[1] == 'a' && received_data[2] == '1')  //Robot A1 control
             {
                 int a, b, c, d;
@@ -71,23 +68,23 @@ public class openController : MonoBehaviour
                 if (TryParseMotor(received_data, out a, out b, out c, out d))
                     orobotA2.set_motor(a, b, c, d);
             }
-            else if (rgb.Length >= 3 && rgb[0] == 'k' && rgb[1] == 'a' && rgb[2] == '1')// Robot A1 shoot
+            else if (received_data.Length >= 3 && received_data[0] == 'k' && received_data[1] == 'a' && received_data[2] == '1')// Robot A1 shoot
             {
                 orobotA1.shoot = true;
             }
-            else if (rgb.Length >= 3 && rgb[0] == 'k' && rgb[1] == 'a' && rgb[2] == '0')// Robot A2 shoot
+            else if (received_data.Length >= 3 && received_data[0] == 'k' && received_data[1] == 'a' && received_data[2] == '0')// Robot A2 shoot
             {
                 orobotA2.shoot = true;
             }
-            else if (touch.Length >= 4 && touch[0] == 's' && touch[1] == 'a' && touch[2] == '1')// Robot A1 spin back
+            else if (received_data.Length >= 4 && received_data[0] == 's' && received_data[1] == 'a' && received_data[2] == '1')// Robot A1 spin back
             {
-                orobotA1.spin_back = (touch[3] == '1')? true : false;
+                orobotA1.spin_back = (received_data[3] == '1')? true : false;
             }
-            else if (touch.Length >= 4 && touch[0] == 's' && touch[1] == 'a' && touch[2] == '0')// Robot A2 spin back
+            else if (received_data.Length >= 4 && received_data[0] == 's' && received_data[1] == 'a' && received_data[2] == '0')// Robot A2 spin back
             {
-                orobotA2.spin_back = (touch[3] == '1')? true : false;
+                orobotA2.spin_back = (received_data[3] == '1')? true : false;
             }
-            else if (ai_data.Length >= 2 && ai_data[0] == 'a' && ai_data[1] == '1')// send Robot A1 last data
+            else if (received_data.Length >= 2 && received_data[0] == 'a' && received_data[1] == '1')// send Robot A1 last data
             {
                 bytedata[0] = 'a';
                 bytedata[1] = '1';
@@ -172,7 +169,7 @@ public class openController : MonoBehaviour
                 sending_socket.Send(bytedata2, bytedata2.Length);
 
             }
-            else if (ai_data.Length >= 2 && ai_data[0] == 'a' && ai_data[1] == '0') // send Robot A2 last data
+            else if (received_data.Length >= 2 && received_data[0] == 'a' && received_data[1] == '0') // send Robot A2 last data
             {
                 bytedata[0] = 'a';
                 bytedata[1] = '0';
@@ -268,7 +265,7 @@ public class openController : MonoBehaviour
         IPEndPoint ep = new IPEndPoint(IPAddress.Any, 2000);
 
 
-        string received_data, ai_data, rgb, touch;
+        string received_data;
         char[] bytedata = new char[61];
 
         // closed when the thread ends or is aborted, so the ports are free again
@@ -278,9 +275,6 @@ public class openController : MonoBehaviour
         {
             byte[] receive_byte_array_motor = receiving_socket.Receive(ref ep); //receive data from python
             received_data = Encoding.ASCII.GetString(receive_byte_array_motor);
-            ai_data = Encoding.ASCII.GetString(receive_byte_array_motor);
-            rgb = Encoding.ASCII.GetString(receive_byte_array_motor);
-            touch = Encoding.ASCII.GetString(receive_byte_array_motor);
             if (received_data.Length >= 3 && received_data[0] == 'm' && received_data[1] == 'a' && received_data[2] == '1')  //Robot B1 control
             {
                 int a, b, c, d;
@@ -293,23 +287,23 @@ public class openController : MonoBehaviour
                 if (TryParseMotor(received_data, out a, out b, out c, out d))
                     orobotB2.set_motor(a, b, c, d);
             }
-            else if (rgb.Length >= 3 && rgb[0] == 'k' && rgb[1] == 'a' && rgb[2] == '1')// Robot B1 shoot
+            else if (received_data.Length >= 3 && received_data[0] == 'k' && received_data[1] == 'a' && received_data[2] == '1')// Robot B1 shoot
             {
                 orobotB1.shoot = true;
             }
-            else if (rgb.Length >= 3 && rgb[0] == 'k' && rgb[1] == 'a' && rgb[2] == '0')// Robot B2 shoot
+            else if (received_data.Length >= 3 && received_data[0] == 'k' && received_data[1] == 'a' && received_data[2] == '0')// Robot B2 shoot
             {
                 orobotB2.shoot = true;
             }
-            else if (touch.Length >= 4 && touch[0] == 's' && touch[1] == 'a' && touch[2] == '1')// Robot B1 spin back
+            else if (received_data.Length >= 4 && received_data[0] == 's' && received_data[1] == 'a' && received_data[2] == '1')// Robot B1 spin back
             {
-                orobotB1.spin_back = (touch[3] == '1')? true : false;
+                orobotB1.spin_back = (received_data[3] == '1')? true : false;
             }
-            else if (touch.Length >= 4 && touch[0] == 's' && touch[1] == 'a' && touch[2] == '0')// Robot B2 spin back
+            else if (received_data.Length >= 4 && received_data[0] == 's' && received_data[1] == 'a' && received_data[2] == '0')// Robot B2 spin back
             {
-                orobotB2.spin_back = (touch[3] == '1')? true : false;
+                orobotB2.spin_back = (received_data[3] == '1')? true : false;
             }
-            else if (ai_data.Length >= 2 && ai_data[0] == 'a' && ai_data[1] == '1')// send Robot B1 last data
+            else if (received_data.Length >= 2 && received_data[0] == 'a' && received_data[1] == '1')// send Robot B1 last data
             {
                 bytedata[0] = 'a';
                 bytedata[1] = '1';
@@ -394,7 +388,7 @@ public class openController : MonoBehaviour
                 sending_socket.Send(bytedata2, bytedata2.Length);
 
             }
-            else if (ai_data.Length >= 2 && ai_data[0] == 'a' && ai_data[1] == '0') // send Robot B2 last data
+            else if (received_data.Length >= 2 && received_data[0] == 'a' && received_data[1] == '0') // send Robot B2 last data
             {
                 bytedata[0] = 'a';
                 bytedata[1] = '0';
