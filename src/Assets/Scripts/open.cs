@@ -80,12 +80,12 @@ public class open : MonoBehaviour
 
             else if (received_data.Length >= 4 && received_data[0] == 'k' && received_data[1] == 'a' && received_data[2] == '1')
             {
-                shoot = received_data[3] == '1' ? true : false;
+                shoot = received_data[3] == '1';
             }
 
             else if (received_data.Length >= 4 && received_data[0] == 's' && received_data[1] == 'a' && received_data[2] == '1')
             {
-                spin_back = received_data[3] == '1' ? true : false;
+                spin_back = received_data[3] == '1';
             }
 
             else if (received_data.Length >= 2 && received_data[0] == 'a' && received_data[1] == '1')

@@ -78,11 +78,11 @@ public class openController : MonoBehaviour
             }
             else if (received_data.Length >= 4 && received_data[0] == 's' && received_data[1] == 'a' && received_data[2] == '1')// Robot A1 spin back
             {
-                orobotA1.spin_back = (received_data[3] == '1')? true : false;
+                orobotA1.spin_back = received_data[3] == '1';
             }
             else if (received_data.Length >= 4 && received_data[0] == 's' && received_data[1] == 'a' && received_data[2] == '0')// Robot A2 spin back
             {
-                orobotA2.spin_back = (received_data[3] == '1')? true : false;
+                orobotA2.spin_back = received_data[3] == '1';
             }
             else if (received_data.Length >= 2 && received_data[0] == 'a' && received_data[1] == '1')// send Robot A1 last data
             {
@@ -297,11 +297,11 @@ public class openController : MonoBehaviour
             }
             else if (received_data.Length >= 4 && received_data[0] == 's' && received_data[1] == 'a' && received_data[2] == '1')// Robot B1 spin back
             {
-                orobotB1.spin_back = (received_data[3] == '1')? true : false;
+                orobotB1.spin_back = received_data[3] == '1';
             }
             else if (received_data.Length >= 4 && received_data[0] == 's' && received_data[1] == 'a' && received_data[2] == '0')// Robot B2 spin back
             {
-                orobotB2.spin_back = (received_data[3] == '1')? true : false;
+                orobotB2.spin_back = received_data[3] == '1';
             }
             else if (received_data.Length >= 2 && received_data[0] == 'a' && received_data[1] == '1')// send Robot B1 last data
             {
