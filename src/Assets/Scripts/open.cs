@@ -211,7 +211,7 @@ public class open : MonoBehaviour
         x_ball = (int)((robotTransporter.position.x - ballTransporter.position.x)*2);
         y_ball = (int)((robotTransporter.position.z - ballTransporter.position.z)*2);
 
-        float BallAngle = Mathf.Atan2(x_ball, y_ball)*180/(float)Math.PI;
+        float BallAngle = Mathf.Atan2(x_ball, y_ball)*180/Mathf.PI;
 
         BallAngle -= robotTransporter.rotation.eulerAngles.y;
 
@@ -219,13 +219,13 @@ public class open : MonoBehaviour
         if(BallAngle <   0) BallAngle += 360;
 
         float BallDistance = Mathf.Sqrt(x_ball*x_ball + y_ball*y_ball);
-        x_ball = (int)((Mathf.Sin(BallAngle*(float)Math.PI/180)) * BallDistance);
-        y_ball = (int)((Mathf.Cos(BallAngle*(float)Math.PI/180)) * BallDistance);
+        x_ball = (int)((Mathf.Sin(BallAngle*Mathf.PI/180)) * BallDistance);
+        y_ball = (int)((Mathf.Cos(BallAngle*Mathf.PI/180)) * BallDistance);
 
         x_yellow_goal = (int)((robotTransporter.position.x - 0)*2);
         y_yellow_goal = (int)((robotTransporter.position.z + 95)*2);
 
-        float YellowGoalAngle = Mathf.Atan2(x_yellow_goal, y_yellow_goal)*180/(float)Math.PI;
+        float YellowGoalAngle = Mathf.Atan2(x_yellow_goal, y_yellow_goal)*180/Mathf.PI;
 
         YellowGoalAngle -= robotTransporter.rotation.eulerAngles.y;
 
@@ -233,13 +233,13 @@ public class open : MonoBehaviour
         if(YellowGoalAngle <   0) YellowGoalAngle += 360;
 
         float YellowGoalDistance = Mathf.Sqrt(x_yellow_goal*x_yellow_goal + y_yellow_goal*y_yellow_goal);
-        x_yellow_goal = (int)((Mathf.Sin(YellowGoalAngle*(float)Math.PI/180)) * YellowGoalDistance);
-        y_yellow_goal = (int)((Mathf.Cos(YellowGoalAngle*(float)Math.PI/180)) * YellowGoalDistance);
+        x_yellow_goal = (int)((Mathf.Sin(YellowGoalAngle*Mathf.PI/180)) * YellowGoalDistance);
+        y_yellow_goal = (int)((Mathf.Cos(YellowGoalAngle*Mathf.PI/180)) * YellowGoalDistance);
         
         x_blue_goal = (int)((robotTransporter.position.x - 0)*2);
         y_blue_goal = (int)((robotTransporter.position.z - 95)*2);
 
-        float BlueGoalAngle = Mathf.Atan2(x_blue_goal, y_blue_goal)*180/(float)Math.PI;
+        float BlueGoalAngle = Mathf.Atan2(x_blue_goal, y_blue_goal)*180/Mathf.PI;
 
         BlueGoalAngle -= robotTransporter.rotation.eulerAngles.y;
 
@@ -247,8 +247,8 @@ public class open : MonoBehaviour
         if(BlueGoalAngle <   0) BlueGoalAngle += 360;
 
         float BlueGoalDistance = Mathf.Sqrt(x_blue_goal*x_blue_goal + y_blue_goal*y_blue_goal);
-        x_blue_goal = (int)((Mathf.Sin(BlueGoalAngle*(float)Math.PI/180)) * BlueGoalDistance);
-        y_blue_goal = (int)((Mathf.Cos(BlueGoalAngle*(float)Math.PI/180)) * BlueGoalDistance);
+        x_blue_goal = (int)((Mathf.Sin(BlueGoalAngle*Mathf.PI/180)) * BlueGoalDistance);
+        y_blue_goal = (int)((Mathf.Cos(BlueGoalAngle*Mathf.PI/180)) * BlueGoalDistance);
         
 
         if (robotTransporter.rotation.eulerAngles.y > 270 || robotTransporter.rotation.eulerAngles.y < 90)
