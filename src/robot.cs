@@ -95,11 +95,11 @@ public class robot : MonoBehaviour
         if (ang > 360) { ang = ang - 360; }
         if (ang < 0) { ang = ang + 360; }
         if (ang <= 11.25 || ang > 348.75) { imin = 0; }
-        for (float k = 0; k < 15; k++)
+        for (int k = 0; k < 15; k++)
         {
             if (ang > 11.5 + (22.5 * k) && ang <= 11.5 + ((k + 1) * 22.5))
             {
-                imin = (int)k + 1;
+                imin = k + 1;
             }
         }
 
@@ -277,7 +277,7 @@ public class robot : MonoBehaviour
                 transform.rotation = Quaternion.Euler(0f, 90f, 0f);
                 if (damageSec >= 30)
                 {
-                    timerText.text = "00:" + "00";
+                    timerText.text = "00:00";
                     damaged = false;
                     transform.position = startPos.transform.position;
                     if (otherSide)
@@ -328,7 +328,7 @@ public class robot : MonoBehaviour
     }
     void Start()
     {
-        timerText.text = "00" + ":" + "00";
+        timerText.text = "00:00";
         transform.position = startPos.transform.position;
     }
 }
