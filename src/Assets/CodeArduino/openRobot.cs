@@ -431,7 +431,6 @@ public class openRobot : MonoBehaviour
     {
         kickTime += 1;
         int d = findDirection(angle(x_ball, y_ball));
-        float xyDistance = Mathf.Sqrt(Mathf.Pow(x_ball, 2) + Mathf.Pow(y_ball, 2));
 
         if (d == 0 && y_ball<25 && y_ball >20 && x_ball > -5 && x_ball < 5 && kickTime >100 && shoot == true && gameStarted && damaged == false)
         {
@@ -454,7 +453,6 @@ public class openRobot : MonoBehaviour
         if(spin_back)
         {
             int d = findDirection(angle(x_ball, y_ball));
-            float xyDistance = Mathf.Sqrt(Mathf.Pow(x_ball, 2) + Mathf.Pow(y_ball, 2));
 
             if (d == 0 && y_ball < 25 && y_ball > 20 && x_ball > -5 && x_ball < 5 && gameStarted && damaged == false)
             {
