@@ -37,8 +37,8 @@ public class pause : MonoBehaviour
 
     public void quitGame()
     {
-        openController.braek_thread = true;
-        light3DController.braek_thread = true;
+        openController.break_thread = true;
+        light3DController.break_thread = true;
         Application.Quit();
     }
 

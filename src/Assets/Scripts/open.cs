@@ -14,7 +14,7 @@ public class open : MonoBehaviour
     public TextMeshPro timerText;
 
     private int speed = 70;
-    public static bool braek_thread = false;
+    public static bool break_thread = false;
     public static int cmp;
     public static int shf = 0;
     public static int shb;
@@ -57,7 +57,7 @@ public class open : MonoBehaviour
         // closed when the thread ends or is aborted, so the ports are free again
         using (serverSocket)
         using (clientSocket)
-        while (braek_thread != true)
+        while (break_thread != true)
         {
             byte[] datagram = serverSocket.Receive(ref remoteEP);
 
@@ -288,7 +288,7 @@ public class open : MonoBehaviour
 
     void Update()
     {
-        if(braek_thread) openSocketThread.Abort();
+        if(break_thread) openSocketThread.Abort();
         
 
         if(Input.GetKey("z")) gameStarted = true;

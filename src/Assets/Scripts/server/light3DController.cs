@@ -18,7 +18,7 @@ public class light3DController : MonoBehaviour
 
     // set mode
     public static bool ai;
-    public static bool braek_thread = false;
+    public static bool break_thread = false;
 
     // one team's robots connect to server: motors and data requests in on port, data out to reply_port
     public static void ServerLight(int port, int reply_port, robot robot1, robot robot2)
@@ -30,7 +30,7 @@ public class light3DController : MonoBehaviour
         // closed when the thread ends or is aborted, so the ports are free again
         using (receiving_socket)
         using (sending_socket)
-        while (!braek_thread)
+        while (!break_thread)
         {
             byte[] receive_byte_array_motor = receiving_socket.Receive(ref ep); //receive data from python
             string received_data = Encoding.ASCII.GetString(receive_byte_array_motor);
@@ -91,7 +91,7 @@ public class light3DController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (braek_thread)
+        if (break_thread)
         {
             server_light.Abort();
             server_light_2.Abort();
@@ -114,7 +114,7 @@ public class light3DController : MonoBehaviour
     // Application quit .  call fuction of thread finished
     void OnApplicationQuit()
     {
-        braek_thread = true;
+        break_thread = true;
         server_light.Abort();
         server_light_2.Abort();
     }

@@ -19,7 +19,7 @@ public class openController : MonoBehaviour
 
     // set mode
     public static bool ai;
-    public static bool braek_thread = false;
+    public static bool break_thread = false;
 
     int direction;
     int ball_direction;
@@ -52,7 +52,7 @@ public class openController : MonoBehaviour
         // closed when the thread ends or is aborted, so the ports are free again
         using (receiving_socket)
         using (sending_socket)
-        while (!braek_thread)
+        while (!break_thread)
         {
             byte[] receive_byte_array_motor = receiving_socket.Receive(ref ep); //receive data from python
             received_data = Encoding.ASCII.GetString(receive_byte_array_motor);
@@ -271,7 +271,7 @@ public class openController : MonoBehaviour
         // closed when the thread ends or is aborted, so the ports are free again
         using (receiving_socket)
         using (sending_socket)
-        while (!braek_thread)
+        while (!break_thread)
         {
             byte[] receive_byte_array_motor = receiving_socket.Receive(ref ep); //receive data from python
             received_data = Encoding.ASCII.GetString(receive_byte_array_motor);
@@ -503,7 +503,7 @@ public class openController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (braek_thread) 
+        if (break_thread) 
         {
             server_open.Abort();
         }
@@ -545,7 +545,7 @@ public class openController : MonoBehaviour
     // Application quit .  call fuction of thread finished
     void OnApplicationQuit()
     {
-        braek_thread = true;
+        break_thread = true;
         server_open.Abort();
         server_open_2.Abort();
     }
